@@ -498,6 +498,7 @@ public class GameController : MonoBehaviour
 	public void RestartGame()
 	{
 		score = 0;
+		ingameMenu.scoreText.text = score.ToString();
 		diamonds = 0;
 		currentColor = blockColors[0];
 		nextScoreToChangeBlocksColor = scoreIntervalToChangeColor;
