@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -89,11 +90,20 @@ public class GameOverMenu : MonoBehaviour
 	
 	public void ShareButtonEvent()
 	{		
-		// Captures the whole current screen as an RGB24 texture for the Android share intent.
-		Texture2D sharedTexture = new Texture2D((int)Screen.width, (int)Screen.height, TextureFormat.RGB24, false);
-		sharedTexture.ReadPixels(new Rect(0,0,Screen.width, Screen.height), 0, 0);
-		sharedTexture.Apply();
-		AndroidSocialGate.StartShareIntent("Share your result", "Check my score in ZigZag Runner, can you beat me?", sharedTexture, string.Empty);
+		StartCoroutine(ShareScreen());
+		
+		// The screen can be read only once the frame is drawn.
+		IEnumerator ShareScreen()
+		{
+			yield return new WaitForEndOfFrame();
+			
+			// Captures the whole current screen as an RGB24 texture for the Android share intent.
+			Texture2D sharedTexture = new Texture2D((int)Screen.width, (int)Screen.height, TextureFormat.RGB24, false);
+			sharedTexture.ReadPixels(new Rect(0,0,Screen.width, Screen.height), 0, 0);
+			sharedTexture.Apply();
+			AndroidSocialGate.StartShareIntent("Share your result", "Check my score in ZigZag Runner, can you beat me?", sharedTexture, string.Empty);
+			Destroy(sharedTexture);
+		}
 	}
 	
 	public void RateButtonEvent()

@@ -2,6 +2,7 @@
 // call, with just enough behaviour (frames, transforms, the orthographic camera, simple physics,
 // stored prefs) that the scripts' own code computes every result. Nothing is rendered: device and
 // renderer outputs print one line of what they do. Engine is the host's side: scene, frames, input.
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -14,12 +15,15 @@ namespace UnityEngine
 		internal static List<GameObject> objects = new List<GameObject>();
 		internal static List<GameObject> destroyed = new List<GameObject>();
 		public static List<string> lines = new List<string>();
+		internal static List<IEnumerator> routines = new List<IEnumerator>();
+		internal static bool drawn;
 
 		public static void NewScene()
 		{
 			objects.Clear();
 			destroyed.Clear();
 			lines.Clear();
+			routines.Clear();
 		}
 
 		/// <summary>
@@ -44,7 +48,8 @@ namespace UnityEngine
 
 		/// <summary>
 		/// Awake of every active script not yet woken (also those that Awake creates), then their Start,
-		/// then FixedUpdate, the physics step and Update. Destroy takes effect at the frame's end.
+		/// then FixedUpdate, the physics step and Update. The frame is then drawn, and each coroutine
+		/// goes on to its next yield. Destroy takes effect at the frame's end.
 		/// </summary>
 		public static void Frame()
 		{
@@ -66,6 +71,13 @@ namespace UnityEngine
 			Send(running, "FixedUpdate");
 			Physics.Step();
 			Send(running, "Update");
+			drawn = true;
+			foreach (var routine in routines.ToList())
+			{
+				if (!routine.MoveNext())
+					routines.Remove(routine);
+			}
+			drawn = false;
 			Input.mouseButton = false;
 			Input.key = null;
 			foreach (var go in destroyed)
@@ -124,7 +136,8 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj)
 		{
-			Engine.destroyed.Add((GameObject)obj);
+			if (obj is GameObject go)
+				Engine.destroyed.Add(go);
 		}
 
 		public static T FindObjectOfType<T>() where T : Component
@@ -237,6 +250,15 @@ namespace UnityEngine
 		internal void Send(string message, params object[] args)
 		{
 			GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(this, args);
+		}
+
+		/// <summary>
+		/// Runs the routine to its first yield; each yield waits for the end of a frame.
+		/// </summary>
+		public void StartCoroutine(IEnumerator routine)
+		{
+			if (routine.MoveNext())
+				Engine.routines.Add(routine);
 		}
 	}
 
@@ -596,9 +618,14 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// There is no renderer, so no pixels are read: the texture keeps its size only.
+	/// There is no renderer, so no pixels are read: the texture keeps its size only. As in the
+	/// engine, the screen can be read only once the frame is drawn.
 	/// </summary>
-	public class Texture2D
+	public class WaitForEndOfFrame
+	{
+	}
+
+	public class Texture2D : Object
 	{
 		public int width, height;
 
@@ -610,6 +637,8 @@ namespace UnityEngine
 
 		public void ReadPixels(Rect source, int destX, int destY)
 		{
+			if (!Engine.drawn)
+				Engine.Print("error: ReadPixels was called before the frame was drawn");
 		}
 
 		public void Apply()

@@ -226,6 +226,8 @@ public class GameTests : System.IDisposable
 	{
 		Engine.Frame();
 		game.gameOverMenu.ShareButtonEvent();
+		Engine.Frame();
+		Assert.DoesNotContain(Engine.lines, l => l.StartsWith("error:"));
 		Assert.EndsWith("image 1280x800", Engine.lines.Single(l => l.StartsWith("share: Share your result |")));
 	}
 
