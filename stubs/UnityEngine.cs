@@ -617,14 +617,14 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>
-	/// There is no renderer, so no pixels are read: the texture keeps its size only. As in the
-	/// engine, the screen can be read only once the frame is drawn.
-	/// </summary>
 	public class WaitForEndOfFrame
 	{
 	}
 
+	/// <summary>
+	/// There is no renderer, so no pixels are read: the texture keeps its size only. As in the
+	/// engine, the screen can be read only once the frame is drawn.
+	/// </summary>
 	public class Texture2D : Object
 	{
 		public int width, height;
