@@ -337,8 +337,8 @@ public class GameController : MonoBehaviour
 			if (startBlock.isEnabled && isBlockUnderBall(startBlock))
 			{
 				
-				startBlock.GetComponent<Block>().Move();
-				startBlock.GetComponent<Block>().isEnabled = false;
+				startBlock.Move();
+				startBlock.isEnabled = false;
 			}
 			
 			// Each block that reaches the bottom is dropped and replaced by one new block. Falling
@@ -349,7 +349,7 @@ public class GameController : MonoBehaviour
 				    && !blocks[i].isMoving
 				    && isBlockUnderBall(blocks[i]))
 				{					
-					blocks[i].GetComponent<Block>().Move();
+					blocks[i].Move();
 					PutBlock();				
 				}
 			}

@@ -98,7 +98,7 @@ public class GameOverMenu : MonoBehaviour
 			yield return new WaitForEndOfFrame();
 			
 			// Captures the whole current screen as an RGB24 texture for the Android share intent.
-			Texture2D sharedTexture = new Texture2D((int)Screen.width, (int)Screen.height, TextureFormat.RGB24, false);
+			Texture2D sharedTexture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
 			sharedTexture.ReadPixels(new Rect(0,0,Screen.width, Screen.height), 0, 0);
 			sharedTexture.Apply();
 			AndroidSocialGate.StartShareIntent("Share your result", "Check my score in ZigZag Runner, can you beat me?", sharedTexture, string.Empty);
