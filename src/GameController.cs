@@ -458,7 +458,7 @@ public class GameController : MonoBehaviour
 				// Blocks already tweening, such as falling ones, keep their old colour.
 				if (!LeanTween.isTweening(block.gameObject))
 				{
-					LeanTween.color(block.cube.gameObject, currentColor, 1);
+					LeanTween.color(block.cube.gameObject, currentColor, changeColorDelay);
 				}
 			}
 		}
